@@ -34,6 +34,8 @@ namespace BitmapDetector2
             watch.Start();
             r = autoSearchBitmap(image, small2, tol);
             watch.Stop();
+            image.Dispose();
+            small2.Dispose();
 
             //if found, returning its top-left position.
             if (r.Width != 0)

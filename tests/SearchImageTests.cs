@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Drawing;
 using BitmapDetector2;
 using Xunit;
@@ -29,6 +30,13 @@ public class SearchImageTests
         Assert.Equal(new Point(13, 6), Search_Image.search(ref big, ref small, ref tol));
         Assert.Equal(new Point(13, 6), Search_Image.point);
         Assert.Equal(new Point(13, 6), Search_Image.search(ref small, ref big, ref tol));
+
+        // The copies search makes are released, so repeated calls don't pile up memory.
+        big = new Bitmap(1000, 1000);
+        small = new Bitmap(1, 1);
+        long before = Process.GetCurrentProcess().WorkingSet64;
+        for (int i = 0; i < 50; i++) Search_Image.search(ref big, ref small, ref tol);
+        Assert.True(Process.GetCurrentProcess().WorkingSet64 - before < 100L << 20);
     }
 
     // Middle; last row and column; odd width, whose rows are padded.
