@@ -17,25 +17,25 @@ namespace BitmapDetector2
         public static Point search(ref Bitmap source, ref Bitmap small, ref int tol)
         {
             // Work on copies so the caller's bitmaps are never locked or swapped.
-            Bitmap image = new Bitmap(source);
-            Bitmap small2 = new Bitmap(small);
-            // After this, image is the picture that is not larger, and it goes in as the small
+            Bitmap smallCopy = new Bitmap(source);
+            Bitmap bigCopy = new Bitmap(small);
+            // After this, smallCopy is the picture that is not larger, and it goes in as the small
             // one.
-            if (image.Width > small2.Width || image.Height > small2.Height)
+            if (smallCopy.Width > bigCopy.Width || smallCopy.Height > bigCopy.Height)
             {
-                Bitmap b= small2;
-                small2 = image;
-                image = b;
+                Bitmap b= bigCopy;
+                bigCopy = smallCopy;
+                smallCopy = b;
             }
 
             Rectangle r = Rectangle.Empty;
 
             System.Diagnostics.Stopwatch watch = new System.Diagnostics.Stopwatch();
             watch.Start();
-            r = autoSearchBitmap(image, small2, tol);
+            r = autoSearchBitmap(smallCopy, bigCopy, tol);
             watch.Stop();
-            image.Dispose();
-            small2.Dispose();
+            smallCopy.Dispose();
+            bigCopy.Dispose();
 
             //if found, returning its top-left position.
             if (r.Width != 0)
