@@ -28,12 +28,7 @@ namespace BitmapDetector2
                 smallCopy = b;
             }
 
-            Rectangle r = Rectangle.Empty;
-
-            System.Diagnostics.Stopwatch watch = new System.Diagnostics.Stopwatch();
-            watch.Start();
-            r = autoSearchBitmap(smallCopy, bigCopy, tol);
-            watch.Stop();
+            Rectangle r = autoSearchBitmap(smallCopy, bigCopy, tol);
             smallCopy.Dispose();
             bigCopy.Dispose();
 
@@ -59,12 +54,7 @@ namespace BitmapDetector2
         public static Rectangle autoSearchBitmap(Bitmap bitmap1, Bitmap bitmap2, int tol2)
         {
 
-            Rectangle r = Rectangle.Empty;
-
-            r = searchBitmap(bitmap1, bitmap2, tol2);
-
-
-            return r;
+            return searchBitmap(bitmap1, bitmap2, tol2);
 
 
         }
@@ -118,9 +108,8 @@ namespace BitmapDetector2
                     for (int ysmall = 0; ysmall < smallHeight; ysmall++)
                     {
 
-                        int x = 0;
                         matchFound = true;
-                        for (x = 0; x < smallWidth; x++)
+                        for (int x = 0; x < smallWidth; x++)
                         {
 
                             int rgbValue = *bigPtr;
