@@ -112,10 +112,10 @@ namespace BitmapDetector2
                         for (int x = 0; x < smallWidth; x++)
                         {
 
-                            int rgbValue = *bigPtr;
-                            int rgbValue2 = *smallPtr;
+                            int bigByte = *bigPtr;
+                            int smallByte = *smallPtr;
 
-                            if (rgbValue < rgbValue2 - margin || rgbValue > rgbValue2 + margin)
+                            if (bigByte < smallByte - margin || bigByte > smallByte + margin)
                             {
                                 matchFound = false;
                                 break;
